@@ -76,7 +76,10 @@ public class AdsController : MonoBehaviour
 
         AdRequest request = new AdRequest.Builder().Build();
 
+        // The singleton keeps its handlers, so each is removed before it is added again.
+        rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
         rewardBasedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
+        rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
         rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
 
         rewardBasedVideo.LoadAd(request, Constants.ADMOB_REWARDED_VIDEO_ID);
