@@ -30,6 +30,11 @@ public class AdsController : MonoBehaviour
 
     private void RequestInterstitial()
     {
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
+
         interstitial = new InterstitialAd(Constants.ADMOB_INTERSTITIAL_ID);
 
         // Called when the ad is closed.

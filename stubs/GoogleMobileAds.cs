@@ -42,6 +42,12 @@ namespace GoogleMobileAds.Api
             Console.WriteLine("Interstitial ad shown: " + adUnitId);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
+
+        public void Destroy()
+        {
+            loaded = false;
+            OnAdClosed = null;
+        }
     }
 
     public class RewardBasedVideoAd
